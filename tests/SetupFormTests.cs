@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -40,5 +42,19 @@ public class SetupFormTests {
 
     [Fact] public void WindowsInstallerCodes() {
         Assert.True(Program.Success(0)); Assert.True(Program.Success(3010)); Assert.True(Program.Success(1641)); Assert.False(Program.Success(1603));
+    }
+
+    // Runs the program's own exe as SetupForm.StartInstall does; the README's test command puts the
+    // msiexec stand-in first on PATH.
+    [Theory, InlineData("AMD64", "convenient_amd64.msi"), InlineData("x86", "convenient_i386.msi")]
+    public void InstallWritesThePackageForThisWindows(string architecture, string package) {
+        string old = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE"), logs = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+        Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture);
+        try {
+            var start = new ProcessStartInfo(typeof(Program).Assembly.Location, "--install 2") { UseShellExecute = true, Verb = "runas" };
+            using(var process = Process.Start(start)) { process.WaitForExit(); Assert.Equal(0, process.ExitCode); }
+        } finally { Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", old); }
+        var log = new DirectoryInfo(logs).GetFiles("KyrgyzKeyboard-*.log").OrderBy(f => f.LastWriteTimeUtc).Last();
+        Assert.Contains(package, File.ReadAllText(log.FullName));
     }
 }
