@@ -11,6 +11,12 @@ public class SetupFormTests {
     static RadioButton[] Radios(SetupForm form) { return All(form).OfType<RadioButton>().OrderBy(r => r.TabIndex).ToArray(); }
     // The install button comes before the close button in the bottom panel.
     static Button Install(SetupForm form) { return All(form).OfType<Button>().First(); }
+    // Runs body with the Windows architecture variables set, then restores them.
+    static void WithArchitecture(string architecture, string wow64, Action body) {
+        string oldArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE"), oldWow64 = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432");
+        Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture); Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", wow64);
+        try { body(); } finally { Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", oldArchitecture); Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", oldWow64); }
+    }
 
     [Fact] public void LanguageSwitchesTexts() {
         using(var form = new SetupForm()) {
@@ -30,14 +36,12 @@ public class SetupFormTests {
 
     [Theory, InlineData("ARM64", null, false), InlineData("AMD64", null, true), InlineData("x86", null, true), InlineData("x86", "ARM64", false)]
     public void InstallNeedsWindowsX86OrX64(string architecture, string wow64, bool supported) {
-        string oldArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE"), oldWow64 = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432");
-        Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture); Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", wow64);
-        try {
+        WithArchitecture(architecture, wow64, delegate {
             using(var form = new SetupForm()) {
                 Assert.Equal(supported, Install(form).Enabled);
                 Assert.Equal(!supported, All(form).OfType<Label>().Any(l => l.Text.Contains("ARM64 колдоого алынбайт")));
             }
-        } finally { Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", oldArchitecture); Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", oldWow64); }
+        });
     }
 
     [Fact] public void WindowsInstallerCodes() {
@@ -48,13 +52,11 @@ public class SetupFormTests {
     // msiexec stand-in first on PATH.
     [Theory, InlineData("AMD64", "convenient_amd64.msi"), InlineData("x86", "convenient_i386.msi")]
     public void InstallWritesThePackageForThisWindows(string architecture, string package) {
-        string old = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE"), logs = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-        Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture);
-        try {
+        WithArchitecture(architecture, null, delegate {
             var start = new ProcessStartInfo(typeof(Program).Assembly.Location, "--install 2") { UseShellExecute = true, Verb = "runas" };
             using(var process = Process.Start(start)) { process.WaitForExit(); Assert.Equal(0, process.ExitCode); }
-        } finally { Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", old); }
-        var log = new DirectoryInfo(logs).GetFiles("KyrgyzKeyboard-*.log").OrderBy(f => f.LastWriteTimeUtc).Last();
+        });
+        var log = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)).GetFiles("KyrgyzKeyboard-*.log").OrderBy(f => f.LastWriteTimeUtc).Last();
         Assert.Contains(package, File.ReadAllText(log.FullName));
     }
 }
