@@ -113,7 +113,7 @@ internal sealed class SetupForm : Form {
         // The elevated copy runs with "--install" and the chosen index, and its exit code is the
         // result; the wait runs on a pool thread so the window keeps painting. UseShellExecute
         // must be true for the "runas" verb to raise the elevation prompt.
-        try { int code=await Task.Run(delegate { var start=new ProcessStartInfo(Application.ExecutablePath,"--install "+choice){UseShellExecute=true,Verb="runas"}; using(var process=System.Diagnostics.Process.Start(start)){ process.WaitForExit(); return process.ExitCode; } });
+        try { int code=await Task.Run(delegate { var start=new ProcessStartInfo(Application.ExecutablePath,"--install "+choice){UseShellExecute=true,Verb="runas"}; using(var process=Process.Start(start)){ process.WaitForExit(); return process.ExitCode; } });
           // Success is decided by Program.Success, not by a zero exit code alone.
           if(Program.Success(code)) { status.ForeColor=Color.FromArgb(22,110,67); status.Text=T("Орнотулду: ","Установлено: ")+Program.Names[choice]+". "+T("Документтериңизди сактап, компьютерди кайра жүктөңүз. Андан кийин Win + Боштук басыңыз.","Сохраните документы и перезагрузите компьютер. Затем выберите раскладку через Win + Пробел."); }
           else { status.ForeColor=Color.Firebrick; status.Text=T("Орнотуу ырасталган жок. Ката коду: ","Установка не подтверждена. Код ошибки: ")+code+". "+T("Журнал: ","Журнал: ")+Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),"KyrgyzKeyboard-…"); } }
